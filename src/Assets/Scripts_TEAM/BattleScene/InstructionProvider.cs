@@ -1,0 +1,7 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public abstract class InstructionProvider : MonoBehaviour
+{
+	public abstract void RequestInstruction(Fighter caster, System.Action callback);
+}
