@@ -1,0 +1,6 @@
+public enum Element
+{
+    Physical,
+    Magic,
+    Heal
+}

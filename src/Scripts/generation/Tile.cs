@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class Tile : MonoBehaviour {
+    public TileInfo tileInfo;
+    public int x;
+    public int y;
+}

@@ -1,0 +1,3 @@
+public class UnlockableItem : ItemData {
+    public ItemData keyToUnlock;
+}
