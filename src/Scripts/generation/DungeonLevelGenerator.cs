@@ -763,10 +763,10 @@ public class DungeonLevelGenerator : MonoBehaviour {
                     if (i == room.y || i == (room.y + room.height - 1) || j == room.x || j == (room.x + room.width - 1)) {
                         // Wall
                         // Avoid removing corridors
-                        TileInfo.Type currentTileType = getTileAt(i, j, null).type;
+                        TileInfo.Type currentTileType = getTileAt(j, i, null).type;
                         if (currentTileType != TileInfo.Type.RoomFloor && currentTileType !=TileInfo.Type.CorridorFloor 
                             && currentTileType != TileInfo.Type.HardenedWall) {
-                            SetTile(i, j, TileInfo.Type.RoomWall);
+                            SetTile(j, i, TileInfo.Type.RoomWall);
                         }
                     } else {
                         // Floor
@@ -774,8 +774,8 @@ public class DungeonLevelGenerator : MonoBehaviour {
                         if (enemies.Length > 0 && UnityEngine.Random.Range(0, 100) / 100f < spawnProbability) {
                             content = enemies[UnityEngine.Random.Range(0, enemies.Length)];
                         }
-                        if (getTileAt(i, j, null).type != TileInfo.Type.HardenedWall) {
-                            SetTile(i, j, TileInfo.Type.RoomFloor, 1, content);
+                        if (getTileAt(j, i, null).type != TileInfo.Type.HardenedWall) {
+                            SetTile(j, i, TileInfo.Type.RoomFloor, 1, content);
                         }
                     }
                 }
@@ -1047,10 +1047,10 @@ public class DungeonLevelGenerator : MonoBehaviour {
             float x = 0, y = 0;
             for (int i = this.y; i < this.y + height; ++i) {
                 for (int j = this.x; j < this.x + width; ++j) {
-                    if (tiles[i, j].type == TileInfo.Type.RoomFloor || tiles[i, j].type == TileInfo.Type.CorridorFloor) {
+                    if (tiles[j, i].type == TileInfo.Type.RoomFloor || tiles[j, i].type == TileInfo.Type.CorridorFloor) {
                         count++;
-                        x += i;
-                        y += j;
+                        x += j;
+                        y += i;
                     }
                 }
             }
