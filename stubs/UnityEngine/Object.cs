@@ -84,15 +84,7 @@ namespace UnityEngine
 
         public static void Destroy(Object obj)
         {
-            if (obj is GameObject gameObject)
-            {
-                gameObject.DestroyHierarchy();
-            }
-            else if (obj is Component component)
-            {
-                component.gameObject.components.Remove(component);
-            }
-            obj.destroyed_ = true;
+            ((GameObject)obj).DestroyHierarchy();
         }
 
         public static T FindObjectOfType<T>() where T : Object
