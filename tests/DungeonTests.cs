@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -45,17 +46,20 @@ public class DungeonTests
         Assert.Equal(level, DungeonScene.LevelText());
     }
 
-    [Fact]
-    public void EveryPathFromSpawnToExitIsCutByADoorWhoseKeyTheSpawnReaches()
+    // seed 238 places two doors, and its second key first falls on the first key
+    [Theory]
+    [InlineData(5)]
+    [InlineData(238)]
+    public void EveryPathFromSpawnToExitIsCutByADoorWhoseKeyTheSpawnReaches(int seed)
     {
-        Play.Dungeon(5);
+        Play.Dungeon(seed);
         Engine.Step();
         AStar.Position spawn = Generator.spawnPoint;
         Assert.Empty(Generator.getAStar().getPath(spawn, Generator.exitPoint));
         Assert.NotEmpty(Generator.getAStar(t => t.isWall()).getPath(spawn, Generator.exitPoint));
         Assert.NotEmpty(Holding(DungeonScene.template.doorData));
         List<AStar.Position> keys = Holding(DungeonScene.template.doorKeyData);
-        Assert.NotEmpty(keys);
+        Assert.Equal(Holding(DungeonScene.template.doorData).Count, keys.Count);
         Assert.All(keys, key => Assert.NotEmpty(Generator.getAStar().getPath(spawn, key)));
     }
 
@@ -68,6 +72,27 @@ public class DungeonTests
         Assert.Single(Holding(Generator.spawnPointData));
         Assert.Empty(Holding(Generator.exitPointData));
         Assert.Empty(Holding(DungeonScene.template.doorData));
+    }
+
+    [Fact]
+    public async Task TheSpawnStillFindsAPlaceWhenItsRoomHasNoFreeFloor()
+    {
+        // the one-tile room is the only one that takes the spawn, and a monster stands on every corridor tile
+        Play.Dungeon(1, template =>
+        {
+            CustomRoomData tiny = ScriptableObject.CreateInstance<CustomRoomData>();
+            tiny.layout = new string[] { "HH", "H.", "HH" };
+            template.customRooms[0].allowSpawnAndExit = false;
+            template.customRooms[0].limitPerLevel = 100;
+            template.customRooms = new CustomRoomData[] { tiny, template.customRooms[0] };
+            template.randomRoomProbability = -1f;
+            template.customRoomProbability = 1f;
+            template.spawnProbability = 1f;
+        });
+        OverworldManager.instance.isBossLevel = true;
+        Task generation = Task.Run(() => Engine.Step());
+        Assert.Same(generation, await Task.WhenAny(generation, Task.Delay(5000)));
+        Assert.Single(Holding(Generator.spawnPointData));
     }
 
     [Fact]
@@ -159,13 +184,16 @@ public class DungeonTests
         EnemyBalancer balancer = OverworldManager.instance.enemyBalancer;
         Assert.Equal(new[] { 5, 11, 0, 0, 0, 0 }, balancer.strongEnemy.balanceBonus);
         Assert.Equal(new[] { 0, 20, 0, 2, 2, 0 }, balancer.magicEnemy.balanceBonus);
-        Assert.Equal(new[] { 0, 5, 0, 0, 0, 8 }, balancer.quickEnemy.balanceBonus);
+        Assert.Equal(new[] { 2, 11, 0, 0, 2, 4 }, balancer.quickEnemy.balanceBonus);
         Assert.Equal(new[] { 0, 0, 0, 3, 0, 4 }, balancer.bossEnemy.balanceBonus);
+        // a second balancing adds 2 more defense to the magic enemy and keeps the rest
+        balancer.RebalanceEnemies();
+        Assert.Equal(new[] { 0, 20, 0, 4, 2, 0 }, balancer.magicEnemy.balanceBonus);
 
         DungeonScene.StartEncounter();
         Engine.Step();
         Assert.Equal(25, Play.Fighter("Brute").entity.maxHp);
-        Assert.Equal(16, Play.Fighter("Imp").entity.speed);
+        Assert.Equal(12, Play.Fighter("Imp").entity.speed);
 
         EnemyBalancer.players = null;
         DungeonScene.player.gameObject.SetActive(false);

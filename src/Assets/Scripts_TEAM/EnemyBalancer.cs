@@ -49,16 +49,16 @@ public class EnemyBalancer : MonoBehaviour {
 			System.Math.Max(0, 2*avgMaxMp - magicEnemy._maxMp),
 			0,
 			magicEnemy.balanceBonus[3] + 2,
-			System.Math.Max(0, 2*avgMagic - magicEnemy.magic),
+			System.Math.Max(0, 2*avgMagic - magicEnemy._magic),
 			System.Math.Max(0, avgSpeed / 4 - magicEnemy._speed),
 		};
 		quickEnemy.balanceBonus = new int[]{ 
-			System.Math.Max(0, avgMaxHp / 2 - magicEnemy._maxHp), 
-			System.Math.Max(0, avgMaxMp - magicEnemy._maxMp),
-			System.Math.Max(0, avgDefense - strongEnemy._attack),
+			System.Math.Max(0, avgMaxHp / 2 - quickEnemy._maxHp), 
+			System.Math.Max(0, avgMaxMp - quickEnemy._maxMp),
+			System.Math.Max(0, avgDefense - quickEnemy._attack),
 			0,
-			System.Math.Max(0, avgMagic - magicEnemy.magic),
-			System.Math.Max(0, 2*avgSpeed - magicEnemy._speed),
+			System.Math.Max(0, avgMagic - quickEnemy._magic),
+			System.Math.Max(0, 2*avgSpeed - quickEnemy._speed),
 		};
 
 		bossEnemy.balanceBonus = new int[]{ 

@@ -204,13 +204,16 @@ public class DungeonLevelGenerator : MonoBehaviour {
             AStar.Position keyPosition = null;
             TileInfo keyTile = null;
             int count = 0;
+            bool keyPlaced = false;
             do {
                 keyPosition = connexComponent[0][UnityEngine.Random.Range(0, connexComponent[0].Count)];
                 keyTile = getTileAt(keyPosition.x, keyPosition.y, null);
-                if (keyTile.content == null || count > 20)
+                if (keyTile.content == null || (count > 20 && keyTile.content != doorKeyData)) {
                     keyTile.content = doorKeyData;
+                    keyPlaced = true;
+                }
                 ++count;
-            } while (keyTile == null || keyTile.content != doorKeyData);
+            } while (keyTile == null || !keyPlaced);
         }
     }
 
@@ -245,14 +248,14 @@ public class DungeonLevelGenerator : MonoBehaviour {
         maxTries = 0;
         do {
             spawnPoint = chosenRoom.selectRandomTile(TileInfo.Type.RoomFloor, levelTiles);
-        } while (getTileAt(spawnPoint.x, spawnPoint.y, null).content != null || maxTries++ < 50);
+        } while (getTileAt(spawnPoint.x, spawnPoint.y, null).content != null && maxTries++ < 50);
         getTileAt(spawnPoint.x, spawnPoint.y, null).content = spawnPointData;
 
         maxTries = 0;
         if (!OverworldManager.instance.isBossLevel) {
             do {
                 exitPoint = indexRoom.selectRandomTile(TileInfo.Type.RoomFloor, levelTiles);
-            } while (getTileAt(exitPoint.x, exitPoint.y, null).content != null || maxTries++ < 50);
+            } while (getTileAt(exitPoint.x, exitPoint.y, null).content != null && maxTries++ < 50);
             getTileAt(exitPoint.x, exitPoint.y, null).content = exitPointData;
         }
 
