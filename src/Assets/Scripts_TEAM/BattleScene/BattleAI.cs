@@ -33,7 +33,7 @@ public class BattleAI : InstructionProvider
         else
         {
             // Attack a random enemy
-            List<Fighter> enemies = battle_.GetFigtherEnemies(caster);
+            List<Fighter> enemies = battle_.GetFighterEnemies(caster);
             skill.Cast(caster, enemies[Random.Range(0, enemies.Count)], callback);
         }
     }

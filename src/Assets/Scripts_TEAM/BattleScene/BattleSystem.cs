@@ -138,7 +138,7 @@ public class BattleSystem : MonoBehaviour
         return playerParty_.Contains(caster) ? playerParty_ : computerParty_;
     }
 
-    public List<Fighter> GetFigtherEnemies(Fighter caster)
+    public List<Fighter> GetFighterEnemies(Fighter caster)
     {
         return playerParty_.Contains(caster) ? computerParty_ : playerParty_;
     }

@@ -47,7 +47,7 @@ public class Fighter : MonoBehaviour
         instructionProvider.RequestInstruction(this, () => EndTurn(callback));
     }
 
-    public IEnumerator BumpTarget(Fighter target, System.Action onContactcallback, System.Action onReturnCallback)
+    public IEnumerator BumpTarget(Fighter target, System.Action onContactCallback, System.Action onReturnCallback)
     {
         // Travel to target
         float timer = bumpTravelTime;
@@ -61,7 +61,7 @@ public class Fighter : MonoBehaviour
         }
 
         // Call hit callback
-        onContactcallback();
+        onContactCallback();
         yield return null;
 
         // Travel back

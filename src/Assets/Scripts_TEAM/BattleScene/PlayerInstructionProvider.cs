@@ -75,7 +75,7 @@ public class PlayerInstructionProvider : InstructionProvider
     private IEnumerator SelectTarget(Skill skill)
     {
         int targetIndex = 0;
-        List<Fighter> targets = (skill.element == Element.Heal) ? battle_.GetFighterAllies(caster_) : battle_.GetFigtherEnemies(caster_);
+        List<Fighter> targets = (skill.element == Element.Heal) ? battle_.GetFighterAllies(caster_) : battle_.GetFighterEnemies(caster_);
 
         playerUI.ShowCursor(targets[0]);
         float timer = beatDuration;
