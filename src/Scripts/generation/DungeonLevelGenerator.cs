@@ -1089,8 +1089,8 @@ public class DungeonLevelGenerator : MonoBehaviour {
             xCenter = (int)x;
             yCenter = (int)y;
         }
-        public int distanceBetweenCenters(LevelPart target, TileInfo[,] tiles, bool doNotSelfUpdate = false) {
-            if (doNotSelfUpdate)
+        public int distanceBetweenCenters(LevelPart target, TileInfo[,] tiles, bool updateSelf = false) {
+            if (updateSelf)
                 this.updateCenter(tiles);
             target.updateCenter(tiles);
             return Math.Abs(xCenter - target.xCenter) + Math.Abs(yCenter - target.yCenter);
