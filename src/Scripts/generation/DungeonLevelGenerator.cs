@@ -91,7 +91,7 @@ public class DungeonLevelGenerator : MonoBehaviour {
         columnNumber = width + 2*borderSize;
         levelTiles = new TileInfo[columnNumber, rowNumber];
         tilesByType = new Dictionary<TileInfo.Type, IList<TileInfo>>();
-        foreach (TileInfo.Type value in (TileInfo.Type[]) Enum.GetValues(typeof(TileInfo.Type))) {
+        foreach (TileInfo.Type value in Enum.GetValues(typeof(TileInfo.Type))) {
             tilesByType[value] = new List<TileInfo>();
         }
         // start with everyone being a corridor wall (background)
@@ -146,7 +146,7 @@ public class DungeonLevelGenerator : MonoBehaviour {
         for (int i = 0; i < columnNumber; i++) {
             for (int j = 0; j < rowNumber; j++) {
                 TileInfo tileInfo = levelTiles[i, j];
-                GameObject tile = Instantiate(tilePrefab, new Vector3(Constant.tileWidth*i, Constant.tileHeight*j, 0), Quaternion.identity) as GameObject;
+                GameObject tile = Instantiate(tilePrefab, new Vector3(Constant.tileWidth*i, Constant.tileHeight*j, 0), Quaternion.identity);
                 Tile tileComponent = tile.GetComponent<Tile>();
                 tileComponent.tileInfo = tileInfo;
                 tileComponent.x = i;
@@ -821,7 +821,7 @@ public class DungeonLevelGenerator : MonoBehaviour {
         }
         levelTiles = newLevel;
         tilesByType = new Dictionary<TileInfo.Type, IList<TileInfo>>();
-        foreach (TileInfo.Type value in (TileInfo.Type[]) Enum.GetValues(typeof(TileInfo.Type))) {
+        foreach (TileInfo.Type value in Enum.GetValues(typeof(TileInfo.Type))) {
             tilesByType[value] = new List<TileInfo>();
         }
         foreach(TileInfo tile in levelTiles) {
